@@ -1,0 +1,33 @@
+using UnityEngine;
+
+public class OdysseyArmor : MonoBehaviour {
+
+    Armor armor;// armor represents the updated item armor with implemented bonuses and base stats
+    
+	// Use this for initialization
+	void Start () {
+        OdysseyItem odi = this.GetComponent<OdysseyItem>();
+
+        if(odi == null)
+        {
+            throw new System.Exception("This item doesn't have an OdysseyItem component!");
+        }
+
+        string item_name = odi.itemName;
+        OdysseyDBM odbm = OdysseyDBM.odbm;
+
+        if(odbm == null)
+        {
+            throw new System.Exception("Odyssey database is null!");
+        }
+
+        Item i = odbm.GetItemByName(item_name);
+
+        armor = odbm.GetArmor(i.item_id);
+	}
+	
+    public Armor GetArmor()
+    {
+        return armor;
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class SmeltingOutputSlot : UISlot {
+	// Output slots only belong to the smelting menu.
+	public override bool IsCompatibleWithManager(Component component) {
+		// Accepts only SmeltingMenuManager as its manager.
+		if (component is SmeltingMenuManager) {
+			return true;
+		}
+
+		return false;
+	}
+}
