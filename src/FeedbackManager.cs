@@ -49,6 +49,6 @@ public class FeedbackManager: MonoBehaviour {
 	public void RemoveText() {
 		list.RemoveAt (0);
 		Debug.Log ("Text Removed");
-		text.text = text.text.Split ('\n') [0] = string.Empty;
+		text.text = text.text.Substring (text.text.IndexOf ('\n') + 1);
 	}
 }

@@ -370,7 +370,7 @@ public class Lumberable : NetworkBehaviour
 		}
 
 		// Sends net ids rather than objects so the server can look up the tree and the axe.
-		controller.CallCmdChop(impact, this.GetComponent<NetworkIdentity>().netId,
+		controller.CmdChop(impact, this.GetComponent<NetworkIdentity>().netId,
 			item.GetComponent<NetworkIdentity>().netId);
 	}
 

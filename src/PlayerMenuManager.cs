@@ -41,7 +41,7 @@ public class PlayerMenuManager : MenuManager {
 		// We always start out take operations here.
 		// Server calls do the approriate checking to prevent bypasses and then
 		// updates the UI for everyone.
-		playerController.GetPlayerAttributesManager ().CallCmdTakeItemFromInventory (id.netId, row, col);
+		playerController.GetPlayerAttributesManager ().CmdTakeItemFromInventory (id.netId, row, col);
 	}
 
 	// OnBeforeObjectDrop is called when we have an object that is being dropped
@@ -63,7 +63,7 @@ public class PlayerMenuManager : MenuManager {
 
 		// Server calls do the approriate checking to prevent bypasses and then
 		// updates the UI for everyone.
-		playerController.GetPlayerAttributesManager ().CallCmdPlaceItemInInventory (id.netId, row, col);
+		playerController.GetPlayerAttributesManager ().CmdPlaceItemInInventory (id.netId, row, col);
 	}
 
 	// OnBeforeMenuShown allows us to refresh data before the menu is

@@ -118,7 +118,7 @@ public class VRPlayerController : NetworkBehaviour {
         GameObject hand = right ? rightHand : leftHand;
         hand.GetComponent<PlayerPickupManager>().playerController = this; // Must set the player controller, for some reason...
 
-        hand.GetComponent<HandManager>().NetworkisRight = right;
+        hand.GetComponent<HandManager>().isRight = right;
 
         NetworkServer.SpawnWithClientAuthority(hand, connectionToClient);
         if (debug) Debug.Log("Server: " + (right ? "Right" : "Left") + " hand spawned for " + attrib.GetUsername());

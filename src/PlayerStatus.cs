@@ -1,0 +1,6 @@
+/// <summary>
+/// The player's status; it holds nothing yet.
+/// </summary>
+public class PlayerStatus
+{
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class Weapon : Item
+{
+    public Weapon() : base()
+    {
+    }
+
+    public Weapon(Item i) : base(i)
+    {
+    }
+}

@@ -1,0 +1,154 @@
+// Stand-in for UNet (UnityEngine.Networking), host mode in one process: the server and the host's
+// client share every object, commands and RPCs are plain calls, and another client's player joins
+// on a connection of its own. Not Unity's code; see README.md.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.Networking
+{
+    [AttributeUsage(AttributeTargets.All)] public class SyncVarAttribute : Attribute { }
+    [AttributeUsage(AttributeTargets.All)] public class CommandAttribute : Attribute { }
+    [AttributeUsage(AttributeTargets.All)] public class ClientRpcAttribute : Attribute { }
+    [AttributeUsage(AttributeTargets.All)] public class TargetRpcAttribute : Attribute { }
+    [AttributeUsage(AttributeTargets.All)] public class ServerAttribute : Attribute { }
+    [AttributeUsage(AttributeTargets.All)] public class ClientAttribute : Attribute { }
+    [AttributeUsage(AttributeTargets.All)] public class ServerCallbackAttribute : Attribute { }
+
+    public struct NetworkInstanceId
+    {
+        public NetworkInstanceId(uint value) { Value = value; }
+        public uint Value { get; }
+        public static bool operator ==(NetworkInstanceId a, NetworkInstanceId b) => a.Value == b.Value;
+        public static bool operator !=(NetworkInstanceId a, NetworkInstanceId b) => a.Value != b.Value;
+        public override bool Equals(object obj) => obj is NetworkInstanceId o && o.Value == Value;
+        public override int GetHashCode() => (int)Value;
+        public override string ToString() => Value.ToString();
+    }
+
+    public class NetworkConnection
+    {
+        public NetworkConnection(int connectionId) { this.connectionId = connectionId; }
+        public int connectionId { get; }
+    }
+
+    public class NetworkIdentity : MonoBehaviour
+    {
+        internal NetworkConnection owner;
+        internal bool isPlayer, spawned;
+        public NetworkInstanceId netId { get; internal set; }
+        // The host's client has authority over what its own connection owns.
+        public bool hasAuthority => owner != null && owner == NetworkServer.localConnection;
+        public bool isLocalPlayer => isPlayer && hasAuthority;
+        public bool isServer => spawned && NetworkServer.active;
+        public bool isClient => spawned;
+        public NetworkConnection connectionToClient => owner;
+    }
+
+    public class NetworkBehaviour : MonoBehaviour
+    {
+        NetworkIdentity identity => GetComponent<NetworkIdentity>();
+        public bool isServer => identity != null && identity.isServer;
+        public bool isClient => identity != null && identity.isClient;
+        public bool isLocalPlayer => identity != null && identity.isLocalPlayer;
+        public bool hasAuthority => identity != null && identity.hasAuthority;
+        public NetworkConnection connectionToClient => identity?.connectionToClient;
+        public NetworkInstanceId netId => identity.netId;
+
+        public virtual void OnStartServer() { }
+        public virtual void OnStartClient() { }
+        public virtual void OnStartAuthority() { }
+        public virtual void OnStartLocalPlayer() { }
+    }
+
+    public static class NetworkServer
+    {
+        static uint lastId;
+        static readonly Dictionary<NetworkInstanceId, GameObject> spawned = new Dictionary<NetworkInstanceId, GameObject>();
+        internal static NetworkConnection localConnection;
+        public static bool active { get; internal set; }
+
+        internal static void Reset()
+        {
+            spawned.Clear();
+            active = false;
+            localConnection = null;
+        }
+
+        public static void Spawn(GameObject obj) => Spawn(obj, null, false);
+        public static bool SpawnWithClientAuthority(GameObject obj, NetworkConnection conn) => Spawn(obj, conn, false);
+        public static bool AddPlayerForConnection(NetworkConnection conn, GameObject player, short playerControllerId) => Spawn(player, conn, true);
+
+        // OnStartServer, OnStartClient, then OnStartAuthority and OnStartLocalPlayer where they apply.
+        internal static bool Spawn(GameObject obj, NetworkConnection owner, bool player)
+        {
+            NetworkIdentity id = obj.GetComponent<NetworkIdentity>();
+            if (id == null) return false;
+            id.netId = new NetworkInstanceId(++lastId);
+            id.owner = owner;
+            id.isPlayer = player;
+            id.spawned = true;
+            spawned[id.netId] = obj;
+            obj.SetActive(true);
+            NetworkBehaviour[] behaviours = obj.GetComponents<NetworkBehaviour>();
+            foreach (NetworkBehaviour b in behaviours) b.OnStartServer();
+            foreach (NetworkBehaviour b in behaviours) b.OnStartClient();
+            if (id.hasAuthority) foreach (NetworkBehaviour b in behaviours) b.OnStartAuthority();
+            if (id.isLocalPlayer) foreach (NetworkBehaviour b in behaviours) b.OnStartLocalPlayer();
+            return true;
+        }
+
+        public static void Destroy(GameObject obj)
+        {
+            spawned.Remove(obj.GetComponent<NetworkIdentity>().netId);
+            Object.Destroy(obj);
+        }
+
+        public static GameObject FindLocalObject(NetworkInstanceId netId) => spawned.TryGetValue(netId, out GameObject g) && g != null ? g : null;
+
+        internal static void SpawnSceneObjects()
+        {
+            foreach (GameObject g in Engine.objects.Where(g => g.GetComponent<NetworkIdentity>() is NetworkIdentity id && !id.spawned).ToList())
+            {
+                Spawn(g, null, false);
+            }
+        }
+    }
+
+    public static class ClientScene
+    {
+        public static GameObject FindLocalObject(NetworkInstanceId netId) => NetworkServer.FindLocalObject(netId);
+    }
+
+    public class NetworkManager : MonoBehaviour
+    {
+        public GameObject playerPrefab;
+        int lastConnection;
+
+        // The server, the scene's networked objects, then the host's own player.
+        public void StartHost()
+        {
+            NetworkServer.active = true;
+            NetworkServer.localConnection = new NetworkConnection(0);
+            OnStartServer();
+            NetworkServer.SpawnSceneObjects();
+            OnServerAddPlayer(NetworkServer.localConnection, 0);
+        }
+
+        // Stand-in only: another client connects and asks for its player.
+        public void JoinClient() => OnServerAddPlayer(new NetworkConnection(++lastConnection), 0);
+
+        public virtual void OnStartServer() { }
+
+        public virtual void OnServerAddPlayer(NetworkConnection conn, short playerControllerId)
+        {
+            NetworkServer.AddPlayerForConnection(conn, Instantiate(playerPrefab), playerControllerId);
+        }
+    }
+}
+
+namespace UnityEngine.Networking.Match
+{
+    // Stand-in: the game only imports this namespace.
+    internal class NetworkMatch { }
+}
