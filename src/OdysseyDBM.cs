@@ -113,31 +113,27 @@ public class OdysseyDBM
         }
     }
 
-    // The item's kind in the given table, or null when the item is not of that kind.
-    private object GetKind(Item item, string table, string column)
+    // The named item as the kind that the given table describes, or null when it is not of that kind.
+    private T GetKindByName<T>(string item_name, string table, string column, Func<int, Item, T> make) where T : Item
     {
-        return item == null ? null : QueryValue("SELECT " + column + " FROM " + table + " WHERE item_id = @p0;", item.item_id);
+        Item item = GetItemByName(item_name);
+        object kind = item == null ? null : QueryValue("SELECT " + column + " FROM " + table + " WHERE item_id = @p0;", item.item_id);
+        return kind == null ? null : make(Convert.ToInt32(kind), item);
     }
 
     public Ore GetOreByName(string item_name)
     {
-        Item item = GetItemByName(item_name);
-        object kind = GetKind(item, "ores", "ore_type");
-        return kind == null ? null : new Ore(Convert.ToInt32(kind), item);
+        return GetKindByName(item_name, "ores", "ore_type", (kind, item) => new Ore(kind, item));
     }
 
     public Ingot GetIngotByName(string item_name)
     {
-        Item item = GetItemByName(item_name);
-        object kind = GetKind(item, "ingots", "ingot_type");
-        return kind == null ? null : new Ingot(Convert.ToInt32(kind), item);
+        return GetKindByName(item_name, "ingots", "ingot_type", (kind, item) => new Ingot(kind, item));
     }
 
     public WoodLog GetWoodLogByName(string item_name)
     {
-        Item item = GetItemByName(item_name);
-        object kind = GetKind(item, "woodlogs", "woodlog_type");
-        return kind == null ? null : new WoodLog(Convert.ToInt32(kind), item);
+        return GetKindByName(item_name, "woodlogs", "woodlog_type", (kind, item) => new WoodLog(kind, item));
     }
 
     public Armor GetArmor(string item_id)

@@ -53,7 +53,6 @@ namespace UnityEngine.Networking
         public bool isLocalPlayer => identity != null && identity.isLocalPlayer;
         public bool hasAuthority => identity != null && identity.hasAuthority;
         public NetworkConnection connectionToClient => identity?.connectionToClient;
-        public NetworkInstanceId netId => identity.netId;
 
         public virtual void OnStartServer() { }
         public virtual void OnStartClient() { }
