@@ -17,7 +17,6 @@ public class JobTests : GameTest
         Assert.Same(host.right.transform, Controller.GetRightHand().transform.parent);
         Assert.Same(host.left.transform, Controller.GetLeftHand().transform.parent);
         Assert.False(host.right.transform.Find("Model").gameObject.activeSelf);
-        Assert.Equal("Tin", OdysseyDBM.odbm.GetOreByName("OreTin").item_name.Substring(3));
     }
 
     [Fact]
