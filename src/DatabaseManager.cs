@@ -31,7 +31,7 @@ public class DatabaseManager {
         connected = false;
 
         // Connect to the given URI address..
-        db_connection = new SqlConnection("URI=" + uri);
+        db_connection = new SqlConnection("Server=" + uri);
         db_connection.Open();
 
         if (db_connection.State != ConnectionState.Open)

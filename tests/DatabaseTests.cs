@@ -97,6 +97,13 @@ public class DatabaseManagerTests
     }
 
     [Fact]
+    public void ConnectToDatabaseTriesTheGivenServer()
+    {
+        DatabaseManager db = new DatabaseManager(true);
+        Assert.Throws<System.Data.SqlClient.SqlException>(() => db.ConnectToDatabase("localhost,1;Connect Timeout=1"));
+    }
+
+    [Fact]
     public void ANewDatabaseFileGetsTheGameDataOnceAndKeepsIt()
     {
         string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
