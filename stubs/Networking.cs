@@ -78,7 +78,9 @@ namespace UnityEngine.Networking
         public static bool SpawnWithClientAuthority(GameObject obj, NetworkConnection conn) => Spawn(obj, conn, false);
         public static bool AddPlayerForConnection(NetworkConnection conn, GameObject player, short playerControllerId) => Spawn(player, conn, true);
 
-        // OnStartServer, OnStartClient, then OnStartAuthority and OnStartLocalPlayer where they apply.
+        // OnStartServer, OnStartClient, then OnStartLocalPlayer and OnStartAuthority where they apply:
+        // the local player starts first, as in UNet, where the reply to a command sent from
+        // OnStartAuthority reaches the host's client only on a later frame.
         internal static bool Spawn(GameObject obj, NetworkConnection owner, bool player)
         {
             NetworkIdentity id = obj.GetComponent<NetworkIdentity>();
@@ -92,8 +94,8 @@ namespace UnityEngine.Networking
             NetworkBehaviour[] behaviours = obj.GetComponents<NetworkBehaviour>();
             foreach (NetworkBehaviour b in behaviours) b.OnStartServer();
             foreach (NetworkBehaviour b in behaviours) b.OnStartClient();
-            if (id.hasAuthority) foreach (NetworkBehaviour b in behaviours) b.OnStartAuthority();
             if (id.isLocalPlayer) foreach (NetworkBehaviour b in behaviours) b.OnStartLocalPlayer();
+            if (id.hasAuthority) foreach (NetworkBehaviour b in behaviours) b.OnStartAuthority();
             return true;
         }
 

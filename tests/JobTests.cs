@@ -141,6 +141,7 @@ public class JobTests : GameTest
         Run("move right to Smelter", "wait 0.1", "press right trigger", "release right trigger", "move right 0 1.2 0", "wait 0.1");
         Assert.Equal(new[] { "IngotTin", "IngotCopper", "IngotBronze", "IngotIron", "IngotSteel" },
             Host.Find("SmeltingUI(Clone)/Catalogue").GetComponent<UISlotManager>().GetItems().Select(i => i.item_name));
+        Assert.Equal("Coal", Slot("SmeltingUI(Clone)/Inventory/Slot22").GetItem().itemName);
 
         Run("move right to SmeltingUI(Clone)/Catalogue/Slot02", "wait 0.1");
         Assert.Equal(new[] { "OreTin", "OreCopper" }, Host.Find("SmeltingUI(Clone)/Inspector").GetComponent<UISlotManager>().GetItems().Select(i => i.item_name));
