@@ -52,6 +52,7 @@ public class Harvestable : NetworkBehaviour {
 		if (damageTaken >= damageThreshhold) {
 			//Generate ore here
 			inv.Add(plantPrefab.GetComponent<OdysseyItem>().GetItem());
+			playerController.GetPlayerAttributesManager().UpdateClientInventory();
 			damageTaken = 0;
 			isGatherable = false;
 		}

@@ -129,10 +129,12 @@ public class JobTests : GameTest
     public void FourHoeHitsHarvestThePlant()
     {
         TakeRight("10");
+        Run("press right menu", "release right menu");
         for (int i = 0; i < 3; i++) Run("swing right Plant 2");
         Assert.Equal(0, Count("Herb"));
         Run("swing right Plant 2");
         Assert.Equal("Herb", Inventory.Get(1, 0).item_name);
+        Assert.Equal("Herb", Slot("PlayerUI(Clone)/Inventory/Slot10").GetItem().itemName);
     }
 
     [Fact]
