@@ -56,6 +56,8 @@ public class PlayerPickupManager : InteractionManager {
 
 	private void PickUp(GameObject obj) {
 		obj.GetComponent<Pickupable> ().PickedUp (gameObject);
+		// Not pickable while held, so the other hand can't take it too.
+		obj.GetComponent<Pickupable> ().SetCanBePickedUp (false);
 		holding = obj;
 		tracking = false;
 
@@ -75,6 +77,7 @@ public class PlayerPickupManager : InteractionManager {
 		GameObject obj = holding;
 		holding = null;
 		obj.GetComponent<Pickupable> ().Dropped ();
+		obj.GetComponent<Pickupable> ().SetCanBePickedUp (true);
 
 		Tossable tossable = obj.GetComponent<Tossable> ();
 		if (tossable != null) {

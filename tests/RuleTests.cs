@@ -61,7 +61,11 @@ public class RuleTests : GameTest
         Run("release right trigger");
 
         Host.Find("PickaxeWood(Clone)").GetComponent<Pickupable>().SetCanBePickedUp(true);
-        Run("press right trigger", "press right menu", "release right menu", "move right to PlayerUI(Clone)/Inventory/Slot01", "wait 0.1", "release right trigger");
+        Run("press right trigger");
+        host.left.transform.position = host.right.transform.position;
+        Run("wait 0.1", "press left trigger");
+        Assert.Null(Controller.GetLeftHand().GetComponent<PlayerPickupManager>().GetHoldingObject());
+        Run("press right menu", "release right menu", "move right to PlayerUI(Clone)/Inventory/Slot01", "wait 0.1", "release right trigger");
         Assert.Equal("PickaxeWood(Clone)", RightPickup.GetHoldingObject().name);
         Assert.Same(Controller.GetRightHand().transform, RightPickup.GetHoldingObject().transform.parent);
     }
