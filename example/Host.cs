@@ -164,7 +164,7 @@ public class Host
 
     static void Button(VRTK_ControllerEvents events, string button, bool press)
     {
-        ControllerInteractionEventArgs e = new ControllerInteractionEventArgs { buttonPressure = press ? 1 : 0 };
+        ControllerInteractionEventArgs e = new ControllerInteractionEventArgs();
         switch (button + press)
         {
             case "triggerTrue": events.OnTriggerPressed(e); break;

@@ -4,11 +4,6 @@ public class Ore : Item
 {
     public int ore_type;
 
-    public Ore() : base()
-    {
-        this.ore_type = 0;
-    }
-
     public Ore(Ore ore) : base(ore)
     {
         if (ore == null)

@@ -2,10 +2,6 @@ using UnityEngine;
 
 public class Weapon : Item
 {
-    public Weapon() : base()
-    {
-    }
-
     public Weapon(Item i) : base(i)
     {
     }

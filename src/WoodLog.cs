@@ -8,11 +8,6 @@ public class WoodLog : Item
 
     public int woodlog_type;
 
-    public WoodLog() : base()
-    {
-        this.woodlog_type = WOODLOG_NULL;
-    }
-
     public WoodLog(WoodLog log) : base(log)
     {
         if (log == null)

@@ -20,7 +20,6 @@ INSERT INTO users VALUES ('1', 'Alice', 'Miner of the Hills'), ('2', 'Bob', 'Woo
 INSERT INTO items VALUES
     ('1', 'PickaxeWood', 2.0, 5, 4, 1, 'PickaxeWood'),
     ('2', 'PickaxeStone', 3.0, 10, 4, 2, 'PickaxeStone'),
-    ('3', 'PickaxeIron', 3.5, 40, 4, 4, 'PickaxeIron'),
     ('4', 'AxeWood', 2.0, 5, 5, 1, 'AxeWood'),
     ('5', 'AxeIron', 3.5, 40, 5, 4, 'AxeIron'),
     ('6', 'Hoe', 1.5, 5, 6, 1, 'Hoe'),

@@ -193,7 +193,7 @@ namespace UnityEngine
         public float radius = 0.05f;
     }
 
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { VelocityChange }
 
     public class Rigidbody : Component
     {

@@ -17,8 +17,8 @@ namespace UnityEngine.Networking
 
     public struct NetworkInstanceId
     {
-        public NetworkInstanceId(uint value) { Value = value; }
-        public uint Value { get; }
+        internal NetworkInstanceId(uint value) { Value = value; }
+        internal uint Value { get; }
         public static bool operator ==(NetworkInstanceId a, NetworkInstanceId b) => a.Value == b.Value;
         public static bool operator !=(NetworkInstanceId a, NetworkInstanceId b) => a.Value != b.Value;
         public override bool Equals(object obj) => obj is NetworkInstanceId o && o.Value == Value;
@@ -28,8 +28,8 @@ namespace UnityEngine.Networking
 
     public class NetworkConnection
     {
-        public NetworkConnection(int connectionId) { this.connectionId = connectionId; }
-        public int connectionId { get; }
+        internal NetworkConnection(int connectionId) { this.connectionId = connectionId; }
+        internal int connectionId { get; }
     }
 
     public class NetworkIdentity : MonoBehaviour
@@ -39,10 +39,10 @@ namespace UnityEngine.Networking
         public NetworkInstanceId netId { get; internal set; }
         // The host's client has authority over what its own connection owns.
         public bool hasAuthority => owner != null && owner == NetworkServer.localConnection;
-        public bool isLocalPlayer => isPlayer && hasAuthority;
-        public bool isServer => spawned && NetworkServer.active;
-        public bool isClient => spawned;
-        public NetworkConnection connectionToClient => owner;
+        internal bool isLocalPlayer => isPlayer && hasAuthority;
+        internal bool isServer => spawned && NetworkServer.active;
+        internal bool isClient => spawned;
+        internal NetworkConnection connectionToClient => owner;
     }
 
     public class NetworkBehaviour : MonoBehaviour
@@ -74,7 +74,6 @@ namespace UnityEngine.Networking
             localConnection = null;
         }
 
-        public static void Spawn(GameObject obj) => Spawn(obj, null, false);
         public static bool SpawnWithClientAuthority(GameObject obj, NetworkConnection conn) => Spawn(obj, conn, false);
         public static bool AddPlayerForConnection(NetworkConnection conn, GameObject player, short playerControllerId) => Spawn(player, conn, true);
 

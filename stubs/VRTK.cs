@@ -4,10 +4,7 @@ using UnityEngine;
 
 namespace VRTK
 {
-    public struct ControllerInteractionEventArgs
-    {
-        public float buttonPressure;
-    }
+    public struct ControllerInteractionEventArgs { }
 
     public delegate void ControllerInteractionEventHandler(object sender, ControllerInteractionEventArgs e);
 

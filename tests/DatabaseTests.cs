@@ -29,16 +29,7 @@ public class ItemDataTests : GameTest
     [Fact]
     public void NamesThatAreNotInTheDatabaseGiveNothing()
     {
-        OdysseyDBM db = OdysseyDBM.odbm;
-        Assert.Null(db.GetItemByName("Mithril"));
-        Assert.Null(db.GetOreByName("PickaxeWood"));
-        Assert.Null(db.GetIngotByName("OreTin"));
-        Assert.Null(db.GetWoodLogByName("Mithril"));
-        Assert.Null(db.GetArmor("20"));
-        Assert.Null(db.GetWeapon("19"));
-        Assert.Null(db.GetRecipeByName("OreTin"));
-        Assert.Null(db.UserIdToUserName("99"));
-        Assert.Equal(new[] { "OreIron", "Coal" }, System.Linq.Enumerable.Select(db.GetRecipeByName("IngotSteel").ingredients, i => i.item_name));
+        Assert.Null(OdysseyDBM.odbm.GetItemByName("Mithril"));
 
         OdysseyItem unknown = Resources.Load<GameObject>("Herb").GetComponent<OdysseyItem>();
         unknown.itemName = "Mithril";

@@ -40,6 +40,7 @@ public class JobTests : GameTest
     {
         Assert.Equal("Welcome to Sojourn!\nHope you enjoy your stay!\n", Feedback);
         Run("wait 3");
+        Assert.Contains("Welcome to Sojourn!", Feedback);
         Controller.DisplayClientMessage("OreTin added");
         Run("wait 1");
         Assert.Equal("OreTin added\n", Feedback);
@@ -69,7 +70,9 @@ public class JobTests : GameTest
     {
         Run("press right menu", "release right menu", "wait 0.1", "move right to PlayerUI(Clone)/Inventory/Slot01", "wait 0.1");
         Assert.Equal("PickaxeStone", RightTooltip);
-        Run("wait 3");
+        Run("wait 2.4");
+        Assert.Equal("PickaxeStone", RightTooltip);
+        Run("wait 0.6");
         Assert.Equal("", RightTooltip);
     }
 
