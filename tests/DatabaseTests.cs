@@ -90,8 +90,27 @@ public class DatabaseManagerTests
     [Fact]
     public void ConnectToDatabaseTriesTheGivenServer()
     {
+        int port = SqlServer.Start();
         DatabaseManager db = new DatabaseManager(true);
-        Assert.Throws<System.Data.SqlClient.SqlException>(() => db.ConnectToDatabase("localhost,1;Connect Timeout=1"));
+        Assert.False(db.ConnectToDatabase("localhost," + port));
+        Assert.True(db.IsConnected());
+
+        Assert.False(db.CreateTable("ores", "name TEXT, amount INTEGER"));
+        Assert.False(db.InsertInto("ores", "name, amount", "'tin', 2"));
+        Assert.False(db.InsertInto("ores", "'coal', NULL"));
+        using (IDataReader r = db.SelectFrom("ores", "name, amount"))
+        {
+            Assert.True(r.Read());
+            Assert.Equal("tin", r.GetString(0));
+            Assert.Equal("2", r.GetString(1));
+            Assert.True(r.Read());
+            Assert.Equal("coal", r.GetString(0));
+            Assert.True(r.IsDBNull(1));
+            Assert.False(r.Read());
+        }
+
+        DatabaseManager unreachable = new DatabaseManager(true);
+        Assert.Throws<System.Data.SqlClient.SqlException>(() => unreachable.ConnectToDatabase("localhost,1;Connect Timeout=1"));
     }
 
     [Fact]
