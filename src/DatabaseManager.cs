@@ -1,5 +1,6 @@
 using Mono.Data.Sqlite;
 using System.Data;
+using System.Data.Common;
 using System.Data.SqlClient;
 using UnityEngine;
 
@@ -98,7 +99,7 @@ public class DatabaseManager {
             c.CommandText = create_table_cmd;
             c.ExecuteNonQuery();
         }
-        catch (SqliteException e)
+        catch (DbException e)
         {
             if (debug)
             {
@@ -124,7 +125,7 @@ public class DatabaseManager {
             c.CommandText = drop_table;
             c.ExecuteNonQuery();
         }
-        catch (SqliteException e)
+        catch (DbException e)
         {
             if (debug)
             {
@@ -151,7 +152,7 @@ public class DatabaseManager {
             c.CommandText = insert_cmd;
             c.ExecuteNonQuery();
         }
-        catch (SqliteException e)
+        catch (DbException e)
         {
             if (debug)
             {
@@ -178,7 +179,7 @@ public class DatabaseManager {
             c.CommandText = insert_cmd;
             c.ExecuteNonQuery();
         }
-        catch (SqliteException e)
+        catch (DbException e)
         {
             if (debug)
             {
@@ -232,7 +233,7 @@ public class DatabaseManager {
             c.CommandText = update_cmd;
             c.ExecuteNonQuery();
         }
-        catch (SqliteException e)
+        catch (DbException e)
         {
             if (debug)
             {
@@ -259,7 +260,7 @@ public class DatabaseManager {
             c.CommandText = delete_cmd;
             c.ExecuteNonQuery();
         }
-        catch (SqliteException e)
+        catch (DbException e)
         {
             if (debug)
             {
@@ -298,6 +299,7 @@ public class DatabaseManager {
             Debug.Log(dbg_str);
         }
 
+        r.Close();
         c.Dispose();
     }
 }

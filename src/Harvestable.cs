@@ -51,7 +51,10 @@ public class Harvestable : NetworkBehaviour {
 		Debug.Log("Damage Threshhold: " + damageThreshhold + " Damage Taken: " + damageTaken);
 		if (damageTaken >= damageThreshhold) {
 			//Generate ore here
-			inv.Add(plantPrefab.GetComponent<OdysseyItem>().GetItem());
+			// A full inventory leaves the item on the ground by the plant.
+			if (!inv.Add(plantPrefab.GetComponent<OdysseyItem>().GetItem())) {
+				NetworkServer.SpawnWithClientAuthority((GameObject) Instantiate(plantPrefab, transform.position, Quaternion.identity), playerController.connectionToClient);
+			}
 			playerController.GetPlayerAttributesManager().UpdateClientInventory();
 			damageTaken = 0;
 			isGatherable = false;

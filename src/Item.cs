@@ -121,10 +121,9 @@ public class Item {
 	}
 
 	/// <summary>
-	/// GetHashCode keeps the default identity hash, so two items that Equals reports as equal can
-	/// hash differently; dictionaries and hash sets will not match them.
+	/// Items that Equals reports as equal share their id, so they hash alike.
 	/// </summary>
 	public override int GetHashCode(){
-		return base.GetHashCode ();
+		return item_id.GetHashCode ();
 	}
 }

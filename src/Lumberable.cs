@@ -193,7 +193,8 @@ public class Lumberable : NetworkBehaviour
 			int rand = (int) Mathf.Round(UnityEngine.Random.value * maxAdditionalDrop);
 			int numLogs = rand + 1;
 
-			// Logs are taken from logsRemaining even if the inventory accepts fewer.
+			// Logs are taken from logsRemaining even if the inventory accepts fewer; the rest are
+			// dropped on the ground by the tree.
 			if (numLogs > logsRemaining)
 			{
 				numLogs = logsRemaining;
@@ -247,6 +248,11 @@ public class Lumberable : NetworkBehaviour
 				}
 			}
 
+			for (int i = added; i < numLogs; i++)
+			{
+				NetworkServer.SpawnWithClientAuthority((GameObject) Instantiate(woodLogPrefab.gameObject, this.transform.position, Quaternion.identity), source.connectionToClient);
+			}
+
 			// When the last logs go, the tree switches to its stump and the respawn countdown
 			// starts from respawnTime.
 			if (this.logsRemaining <= 0)
@@ -297,7 +303,12 @@ public class Lumberable : NetworkBehaviour
 			return;
 		}
 
-		// Assumes the axe has an owner; an unheld axe would throw here.
+		// An axe that no hand has held has no owner to chop for.
+		if (p.GetOwner() == null)
+		{
+			return;
+		}
+
 		PlayerPickupManager man = p.GetOwner().GetComponent<PlayerPickupManager>();
 		if (man == null)
 		{
@@ -375,10 +386,9 @@ public class Lumberable : NetworkBehaviour
 	}
 
 	/// <summary>
-	/// ServerCallback makes this a no-op on pure clients; they follow isGatherable through SyncVar
-	/// in SetupProperties only.
+	/// Runs on server and clients, so every client shows the tree or the stump that isGatherable
+	/// names; only the server counts down to the respawn.
 	/// </summary>
-	[ServerCallback]
 	void Update()
 	{
 		if (this.isGatherable)

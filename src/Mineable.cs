@@ -154,8 +154,13 @@ public class Mineable : NetworkBehaviour
 
             if(r < drop_chance)
             {
-                pi.Add(dropStone);
-                source.DisplayClientMessage("Stone added");
+                if(pi.Add(dropStone))
+                {
+                    source.DisplayClientMessage("Stone added");
+                } else
+                {
+                    NetworkServer.SpawnWithClientAuthority((GameObject)Instantiate(Resources.Load(dropStone.item_prefab), transform.position, Quaternion.identity), source.connectionToClient);
+                }
             }
             
             // Select additional drop based on pickaxe material. We assume that the last
@@ -211,6 +216,12 @@ public class Mineable : NetworkBehaviour
                 {
                     Debug.LogError((amount_to_drop - added_amount) + " ore needs to be dropped on the ground.");
                 }
+            }
+
+            // What doesn't fit in the inventory is dropped on the ground by the rock.
+            for(int i = added_amount; i < amount_to_drop; i++)
+            {
+                NetworkServer.SpawnWithClientAuthority((GameObject)Instantiate(orePrefab.gameObject, transform.position, Quaternion.identity), source.connectionToClient);
             }
             
             // Mark the object as stale up until we respawn it.

@@ -23,6 +23,11 @@ public class OdysseyArmor : MonoBehaviour {
 
         Item i = odbm.GetItemByName(item_name);
 
+        if(i == null)
+        {
+            throw new System.Exception("There is not item with this name in the database: " + item_name);
+        }
+
         armor = odbm.GetArmor(i.item_id);
 	}
 	

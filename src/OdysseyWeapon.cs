@@ -23,6 +23,11 @@ public class OdysseyWeapon : MonoBehaviour {
 
         Item i = odbm.GetItemByName(item_name);
 
+        if(i == null)
+        {
+            throw new System.Exception("There is not item with this name in the database: " + item_name);
+        }
+
         weapon = odbm.GetWeapon(i.item_id);
 	}
 	

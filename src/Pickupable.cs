@@ -31,7 +31,6 @@ public class Pickupable : Interactable
         }
 
         originalParentTransform = this.transform.parent;
-        canBePickedUp = true;
     }
 
     public void PickedUp(UnityEngine.GameObject owner)
@@ -51,7 +50,7 @@ public class Pickupable : Interactable
 
         // We only handle supporting the parenting of the object if
         // it's not a local only object.
-        if (owner.GetComponent<NetworkIdentity>().hasAuthority || localObject)
+        if (localObject || owner.GetComponent<NetworkIdentity>().hasAuthority)
         {
             // Set our position to be that of the pickup manager
             this.transform.parent = owner.transform;

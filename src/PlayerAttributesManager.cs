@@ -66,12 +66,12 @@ public class PlayerAttributesManager : NetworkBehaviour
     public override void OnStartClient()
     {
         clientReady = false;
-        // Only once this client's own player exists can it ask the server about players spawning
-        // after it.
+        // Only once this client's own player exists can it ask the server, through that player,
+        // about players spawning after it.
         if (attributeAuthority != null)
         {
             NetworkInstanceId selfId = GetComponent<NetworkIdentity>().netId;
-            CmdRequestFullUpdateForOther(selfId);
+            attributeAuthority.CmdRequestFullUpdateForOther(selfId);
         }
     }
 
@@ -123,9 +123,7 @@ public class PlayerAttributesManager : NetworkBehaviour
 
         NetworkInstanceId selfId = GetComponent<NetworkIdentity>().netId;
 
-        // Sends this manager's fields, so the caller receives the data of the player it calls on
-        // the server.
-        otherManager.TargetReceiveFullUpdateForOther(connectionToClient, other, userid, username, inventory, armor, holding);
+        otherManager.TargetReceiveFullUpdateForOther(connectionToClient, other, otherManager.userid, otherManager.username, otherManager.inventory, otherManager.armor, otherManager.holding);
     }
 
     [Command]

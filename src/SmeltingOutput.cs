@@ -21,12 +21,15 @@ public class SmeltingOutput : UISlotManager {
 		LinkedList<Item> items = GetItems ();
 
 		// The first pass removes ingredients for every queued item before anything is added. Two
-		// queued ingots of one kind need two sets of ingredients.
+		// queued ingots of one kind need two sets of ingredients; if any set is missing, the
+		// inventory gets back what earlier items took.
+		PlayerInventory before = new PlayerInventory (inventory);
 		foreach (Item item in items) {
 			Recipe recipe = dbm.GetRecipeByName (item.item_name);
 
 			// Is it possible to remove the items we need?
 			if (!inventory.RemoveItems (recipe.ingredients)) {
+				inventory.ApplyChanges (before);
 				return false;
 			}
 		}

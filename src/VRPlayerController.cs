@@ -318,6 +318,7 @@ public class VRPlayerController : NetworkBehaviour {
         CmdCommitRecipes(items);
     }
 
+    [Command]
     internal void CmdCommitRecipes(LinkedList<Item> items)
     {
         OdysseyDBM dbm = OdysseyDBM.odbm;

@@ -96,7 +96,9 @@ public class DatabaseManagerTests
         Assert.True(db.IsConnected());
 
         Assert.False(db.CreateTable("ores", "name TEXT, amount INTEGER"));
+        Assert.True(db.CreateTable("ores", "name TEXT"));
         Assert.False(db.InsertInto("ores", "name, amount", "'tin', 2"));
+        db.DumpTable("ores");
         Assert.False(db.InsertInto("ores", "'coal', NULL"));
         using (IDataReader r = db.SelectFrom("ores", "name, amount"))
         {

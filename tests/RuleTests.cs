@@ -97,13 +97,14 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void AFullInventoryGetsNoOreNorExperience()
+    public void AFullInventoryDropsTheOreAndGivesNoExperience()
     {
         TakeRight("00");
         Inventory.Add(ItemNamed("Coal"), 12);
         for (int i = 0; i < 5; i++) Run("swing right TinRock 5");
         Run("wait 0.1");
         Assert.Equal(2, Count("OreTin"));
+        Assert.Single(Engine.Objects, g => g.name == "OreTin(Clone)" && g.transform.parent == null);
         Assert.Equal(0, Player.GetExperience().exp_mining);
         Assert.Equal("Bare", Material("TinRock"));
     }
@@ -157,15 +158,22 @@ public class RuleTests : GameTest
         Run("move right to Smelter", "wait 0.1", "press right trigger", "wait 0.1");
         SmeltingOutput output = Host.Find("SmeltingUI(Clone)/Output").GetComponent<SmeltingOutput>();
         output.AddOutputItem(ItemNamed("IngotSteel"));
+        output.AddOutputItem(ItemNamed("IngotTin"));
         output.inventory = new PlayerInventory();
         output.inventory.Add(ItemNamed("OreIron"));
         Assert.False(output.CmdCommit());
         Assert.Equal("OreIron", output.inventory.Get(0, 0).item_name);
 
         output.inventory.Add(ItemNamed("Coal"));
+        Assert.False(output.CmdCommit());
+        Assert.Equal("OreIron", output.inventory.Get(0, 0).item_name);
+        Assert.Equal("Coal", output.inventory.Get(0, 1).item_name);
+
+        output.inventory.Add(ItemNamed("OreTin"));
         Assert.True(output.CmdCommit());
         Assert.Equal("IngotSteel", output.inventory.Get(0, 0).item_name);
-        Assert.Null(output.inventory.Get(0, 1));
+        Assert.Equal("IngotTin", output.inventory.Get(0, 1).item_name);
+        Assert.Null(output.inventory.Get(0, 2));
     }
 
     [Fact]
